@@ -12,6 +12,7 @@ public class WaveSpawner : MonoBehaviour
 
     private void Start()
     {
+        waypoints = wp.waypoints;
         for(int i= 0; i < isThisNodeFree.Length - 1; i++)
         {
             isThisNodeFree[i] = 0;
