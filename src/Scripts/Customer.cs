@@ -135,17 +135,17 @@ public class Customer : MonoBehaviour
 
     private void GetNextWaypoint()
     {
-        if (wavepointIndex >= 14 )
+        if (wavepointIndex >= 16)
+        {
+            Destroy(gameObject);
+        }
+        else if (wavepointIndex >= 14 )
         {
             Debug.Log("Cliente llego a la tienda de manzanas.");
             food = true;
             LockEndWaypoint();
             TakeFruit();
             MoveToTarget();
-        }
-        else if (wavepointIndex >= 16)
-        {
-            Destroy(gameObject);
         }
         else
         {
